@@ -64,7 +64,7 @@ public class UI_Tricot : UIParent {
         UIManager.uiMgr.mainCam.fieldOfView = 25f;
         UIManager.uiMgr.mainCam.transform.position = new Vector3(camPos.x, camPos.y, -100f);
         UIManager.uiMgr.mainCam.transform.rotation = Quaternion.Euler(Vector3.zero);
-        obj.transform.rotation = Quaternion.Euler(Vector3.zero);
+        this.obj.transform.rotation = Quaternion.Euler(Vector3.zero);
 
         if (cameraState == CAMERA_STATE.FRONT)
         {
