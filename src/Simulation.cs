@@ -41,6 +41,7 @@ public class Simulation : MonoBehaviour
 	public void StartSimulation()
 	{
 		context = new SimulationContext(project);
+		context.span_effect = optimization;
 		this.gameObject.transform.localScale = Vector3.one;
 		switch (project.environment.type) 
 		{
@@ -215,6 +216,7 @@ public class Simulation : MonoBehaviour
 									}
 								}
 							}
+							if (Common.IS_ONE_LOOP) break;
 						}
 					}
 				}

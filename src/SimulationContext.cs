@@ -56,7 +56,7 @@ public class SimulationContext
         cpc = project.simulationInfo.fTexCPC;
 
         // set up origin aligment
-        if (projectType == ProjectType.ProjectDoubleRaschel)
+        if (projectType == ProjectType.ProjectDoubleRaschel || projectType == ProjectType.ProjectJacquard)
         {
             // The repeat width must cover all three bars' needle repeats; for 2, 3 and 4 the
             // result is 12. A non-positive count gives -1, which is passed on.

@@ -44,10 +44,10 @@ public class UI_Jacquard : UIParent
             zoom_slider.value -= 0.05f;
         }
 
-        // These fields are parsed as int, so a decimal entry such as 2.5 throws FormatException
-        // every frame.
-        ProgramManager.mgr.simulation.project.environment.width = int.Parse(width.text);
-        ProgramManager.mgr.simulation.project.environment.cpc = int.Parse(cpc.text);
+        // Parsed every frame; width and cpc are float fields, so a decimal entry such as 18.5 is
+        // taken as it is.
+        ProgramManager.mgr.simulation.project.environment.width = float.Parse(width.text);
+        ProgramManager.mgr.simulation.project.environment.cpc = float.Parse(cpc.text);
         ProgramManager.mgr.simulation.project.simulationInfo.nFuzz = int.Parse(fuzz.text);
 
         MoveCamera();
