@@ -15,16 +15,11 @@ public static class Program
             return 2;
         }
         Scene scene = Scene.Build(args[0], args.Length > 1 ? args[1] : "Design");
-        scene.Run(1);
-        Console.WriteLine(scene.Status());
+        Console.WriteLine(scene.Command("run 1"));
         string line;
         while (Host.running && (line = Console.ReadLine()) != null)
         {
-            if (!scene.Command(line))
-            {
-                Console.WriteLine("unknown command: " + line);
-            }
-            Console.WriteLine(scene.Status());
+            Console.WriteLine(scene.Command(line) ?? "unknown command: " + line);
         }
         Application.Quit();
         return 0;

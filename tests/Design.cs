@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DoubleRaschel;
 using UnityEngine;
 using Xunit;
@@ -39,5 +40,34 @@ static class Design
         Scene scene = Scene.Build(Folder(sample), sample ?? "Design");
         scene.Run(1);
         return scene;
+    }
+
+    /// <summary>
+    /// What an action prints: the engine's log, the addresses and folders the stand-ins show.
+    /// </summary>
+    public static string Output(Action action)
+    {
+        TextWriter console = Console.Out;
+        var output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    /// <summary>
+    /// A key held for one frame.
+    /// </summary>
+    public static void Press(Scene scene, params KeyCode[] keys)
+    {
+        keys.ToList().ForEach(Host.KeyDown);
+        scene.Run(1);
+        keys.ToList().ForEach(Host.KeyUp);
     }
 }

@@ -19,6 +19,10 @@ namespace UnityEngine
         public static int frameCount;
         public static Texture2D cursor;
         public static Vector2 cursorHotSpot;
+        /// <summary>
+        /// Called where the frame is drawn, before the end-of-frame coroutines: what the window shows.
+        /// </summary>
+        public static Action rendered;
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -51,6 +55,7 @@ namespace UnityEngine
             running = true;
             cursor = null;
             cursorHotSpot = Vector2.zero;
+            rendered = null;
             Cursor.visible = true;
             Application.targetFrameRate = -1;
             Screen.SetResolution(1280, 720, false);
@@ -100,6 +105,7 @@ namespace UnityEngine
                 }
             }
             Step(r => !r.endOfFrame && r.frame < frameCount && Time.time >= r.resumeAt);
+            rendered?.Invoke();
             Step(r => r.endOfFrame);
 
             Time.time += Time.deltaTime;
