@@ -48,7 +48,7 @@ public class DoubleRaschelPanelTests
         Assert.Equal(102f, camera.orthographicSize, 3);
 
         scene.SetValue("DR3D", "true");
-        Assert.Equal("Loading... Please wait", scene.uiManager.GetType().GetField("debugMessage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(scene.uiManager) is UnityEngine.UI.Text t ? t.text : null);
+        Assert.Equal("Loading... Please wait", scene.objects["DebugMessage"].GetComponent<UnityEngine.UI.Text>().text);
         scene.Run(11);
         Assert.False(camera.orthographic);
         Assert.Equal((centre.x, centre.y, -100f, 35f), (camera.transform.position.x, camera.transform.position.y, camera.transform.position.z, camera.fieldOfView));
