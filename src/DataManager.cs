@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using DoubleRaschel;
 
 public class DataManager : MonoBehaviour
@@ -45,13 +46,13 @@ public class DataManager : MonoBehaviour
 
         project.environment.course = int.Parse(env_node.SelectSingleNode("Course").Attributes[0].InnerText);
         project.environment.wpi = int.Parse(env_node.SelectSingleNode("WPI").Attributes[0].InnerText);
-        project.environment.cpc = float.Parse(env_node.SelectSingleNode("CPC").Attributes[0].InnerText);
+        project.environment.cpc = float.Parse(env_node.SelectSingleNode("CPC").Attributes[0].InnerText, CultureInfo.InvariantCulture);
         project.environment.width = int.Parse(env_node.SelectSingleNode("Width").Attributes[0].InnerText);
 
         XmlNode simul_node = doc.GetElementsByTagName("simulationInfo")[0];
 
-        project.simulationInfo.fTexCPC = float.Parse(simul_node.SelectSingleNode("cpc").Attributes[0].InnerText);
-        project.simulationInfo.fTexWidth = float.Parse(simul_node.SelectSingleNode("width").Attributes[0].InnerText);
+        project.simulationInfo.fTexCPC = float.Parse(simul_node.SelectSingleNode("cpc").Attributes[0].InnerText, CultureInfo.InvariantCulture);
+        project.simulationInfo.fTexWidth = float.Parse(simul_node.SelectSingleNode("width").Attributes[0].InnerText, CultureInfo.InvariantCulture);
         project.simulationInfo.nFuzz = int.Parse(simul_node.SelectSingleNode("fuzz").Attributes[0].InnerText);
 
         XmlNodeList yarns = doc.GetElementsByTagName("yarn");
@@ -66,11 +67,11 @@ public class DataManager : MonoBehaviour
             yarn.g = int.Parse(colorInfo.Attributes[1].InnerText);
             yarn.b = int.Parse(colorInfo.Attributes[0].InnerText);
 
-            yarn.transparency = float.Parse(yarns[i].SelectSingleNode("transparency").InnerText);
-            yarn.thickness = float.Parse(yarns[i].SelectSingleNode("thickness").InnerText);
+            yarn.transparency = float.Parse(yarns[i].SelectSingleNode("transparency").InnerText, CultureInfo.InvariantCulture);
+            yarn.thickness = float.Parse(yarns[i].SelectSingleNode("thickness").InnerText, CultureInfo.InvariantCulture);
             yarn.filaments = int.Parse(yarns[i].SelectSingleNode("filaments").InnerText);
-            yarn.contraction = float.Parse(yarns[i].SelectSingleNode("contraction").InnerText);
-            yarn.reflection = float.Parse(yarns[i].SelectSingleNode("reflection").InnerText);
+            yarn.contraction = float.Parse(yarns[i].SelectSingleNode("contraction").InnerText, CultureInfo.InvariantCulture);
+            yarn.reflection = float.Parse(yarns[i].SelectSingleNode("reflection").InnerText, CultureInfo.InvariantCulture);
 
             yarn.Set_YarnMaterial(yarns[i].SelectSingleNode("material").InnerText);
             yarn.Set_YarnType(yarns[i].SelectSingleNode("type").InnerText);
@@ -81,16 +82,14 @@ public class DataManager : MonoBehaviour
         XmlNode barinfo = doc.GetElementsByTagName("guidebar")[0].SelectSingleNode("bar_info");
 
         project.guidebar.needle_front = int.Parse(barinfo.ChildNodes[0].Attributes[0].InnerText);
-        project.guidebar.needle_back = int.Parse(barinfo.ChildNodes[1].Attributes[0].InnerText);
-        project.guidebar.needle_pile = int.Parse(barinfo.ChildNodes[2].Attributes[0].InnerText);
+        project.guidebar.needle_back = int.Parse(barinfo.ChildNodes[2].Attributes[0].InnerText);
+        project.guidebar.needle_pile = int.Parse(barinfo.ChildNodes[1].Attributes[0].InnerText);
 
         // The second bar_info attribute selects which attribute column holds the complete needle
         // counts. Any value other than "False" or "True" leaves them unset.
         if (barinfo.Attributes[1].InnerText == "False")
         {
             project.guidebar.complete_needle_front = int.Parse(barinfo.ChildNodes[0].Attributes[1].InnerText);
-            // ChildNodes[1] feeds pile and ChildNodes[2] feeds back here, while the lines above
-            // map them to back and pile.
             project.guidebar.complete_needle_pile = int.Parse(barinfo.ChildNodes[1].Attributes[1].InnerText);
             project.guidebar.complete_needle_back = int.Parse(barinfo.ChildNodes[2].Attributes[1].InnerText);
         }

@@ -27,9 +27,9 @@ public class ProgramManager : MonoBehaviour
         }
         else if (mgr != this)
         {
-            // This destroys the previously registered object, not the new one, and mgr keeps
-            // pointing at it.
-            Destroy(mgr.gameObject);
+            // A duplicate destroys itself; the registered manager and its file name stay.
+            Destroy(gameObject);
+            return;
         }
 
         // Copies the inspector value to the static field so that UIManager can build the

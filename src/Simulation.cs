@@ -177,7 +177,8 @@ public class Simulation : MonoBehaviour
 						int curWidth = x % completeNeedle; // 작성되지 않을 코스가 있을 수 있기 때문.
 						curWidth = curWidth % offsetX;
 
-						if (threadingInfo [curWidth].type) 
+						// A threaded needle whose yarn index names no yarn is laid as an empty one.
+						if (threadingInfo [curWidth].type && threadingInfo [curWidth].yarnIndex >= 0 && threadingInfo [curWidth].yarnIndex < project.yarns.yarnList.Count) 
 						{ // empty(0) / have needle(1)
 							for (int y = 0; y < context.nHeight; y++) 
 							{
@@ -1004,8 +1005,7 @@ public class Simulation : MonoBehaviour
 					curOctopus.m_nHeadCount++;
 				}
 
-				// With side treatment active, pile layers get one leg per yarn filament. This
-				// dereferences yarn, which is null when the yarn index was out of range.
+				// With side treatment active, pile layers get one leg per yarn filament.
 				if (TREATMENT.sideState != SIDESTATE.none && layer < pileBarCount) 
 				{
 					for (int fil = 0; fil < yarn.filaments; fil++) 

@@ -5,8 +5,7 @@ using DoubleRaschel;
 
 /// <summary>
 /// Builds the yarn segments for one face of the fabric from an OctopusSet and hands them to each
-/// Octopus for drawing. plusZ is added to every head and leg depth and is never reset here, so each
-/// back-face Draw on the same instance raises it again.
+/// Octopus for drawing. plusZ is added to every head and leg depth; each Draw sets it anew.
 /// </summary>
 public class SimulationRender
 {
@@ -35,6 +34,7 @@ public class SimulationRender
     public void Draw(OctopusSet OctoSet, SimulationContext context, BarFace barFace)
     {
         this.barFace = barFace;
+        plusZ = 0;
         // Only the back face is lifted in depth, by pile height times the correction factor, so it
         // stacks above the front face.
         if (barFace == BarFace.FaceBack)

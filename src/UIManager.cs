@@ -53,7 +53,8 @@ public class UIManager : MonoBehaviour
         }
         else if (uiMgr != this)
         {
-            Destroy(uiMgr.gameObject);
+            Destroy(gameObject);
+            return;
         }
 
         // This renames the native window whose title is "DR"; it relies on user32 and so works
@@ -150,6 +151,7 @@ public class UIManager : MonoBehaviour
         screenCap.Apply();
 
         byte[] byte_ = screenCap.EncodeToPNG();//byte로 변환
+        Destroy(screenCap);
 
         //디렉토리 체크, 해당 디렉토리에 폴더가 없으면 만들어 줌
         string test = path;
@@ -177,7 +179,7 @@ public class UIManager : MonoBehaviour
     {
         StartCoroutine(Capture(new Rect(0, 0, 1280, 720), 1280, 720, 0, 0,
                 Application.dataPath + "/ScreenShot/" + ProgramManager.fileName,
-                "/SavedScreen_" + DateTime.Now.ToString("yyMMddhhmmss") + ".Png"));
+                "/SavedScreen_" + DateTime.Now.ToString("yyMMddHHmmss") + ".Png"));
     }
 
     public void Button_OpenFolder()

@@ -126,12 +126,15 @@ public class UI_DoubleRaschel : UIParent
             zoomValue -= 0.05f;
         }
 
-        // Parsed every frame, so an empty or non-numeric field throws FormatException here and the
-        // zoom and camera calls below are skipped for that frame.
-        ProgramManager.mgr.simulation.project.environment.width = float.Parse(width.text);
-        ProgramManager.mgr.simulation.project.environment.cpc = float.Parse(cpc.text);
-        ProgramManager.mgr.simulation.project.simulationInfo.nFuzz = int.Parse(fuzz.text);
-        DoubleRaschel.Common.PILE_HEIGHT = int.Parse(input_PileHeight.text);
+        // Parsed every frame; an empty or non-numeric field leaves the last value in place.
+        if (float.TryParse(width.text, out float texWidth))
+            ProgramManager.mgr.simulation.project.environment.width = texWidth;
+        if (float.TryParse(cpc.text, out float texCPC))
+            ProgramManager.mgr.simulation.project.environment.cpc = texCPC;
+        if (int.TryParse(fuzz.text, out int fuzzValue))
+            ProgramManager.mgr.simulation.project.simulationInfo.nFuzz = fuzzValue;
+        if (int.TryParse(input_PileHeight.text, out int pileHeight))
+            DoubleRaschel.Common.PILE_HEIGHT = pileHeight;
 
         // Zoom runs after zoomValue is updated so the new scroll step applies in the same frame.
         Zoom();
@@ -561,6 +564,9 @@ public class UI_DoubleRaschel : UIParent
         {
             DoubleRaschel.Common.COUNT_REPEAT_X = int.Parse(repeat_X.text);
             DoubleRaschel.Common.COUNT_REPEAT_Y = int.Parse(repeat_Y.text);
+            // A fabric is always built whole, and a later mode switch rebuilds one repeat.
+            DoubleRaschel.Common.IS_ONE_LOOP = false;
+            curState = MODE.FABRIC;
         }
         else
         {

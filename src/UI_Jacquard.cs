@@ -45,10 +45,13 @@ public class UI_Jacquard : UIParent
         }
 
         // Parsed every frame; width and cpc are float fields, so a decimal entry such as 18.5 is
-        // taken as it is.
-        ProgramManager.mgr.simulation.project.environment.width = float.Parse(width.text);
-        ProgramManager.mgr.simulation.project.environment.cpc = float.Parse(cpc.text);
-        ProgramManager.mgr.simulation.project.simulationInfo.nFuzz = int.Parse(fuzz.text);
+        // taken as it is. Text that does not parse, such as an empty field, leaves the last value.
+        if (float.TryParse(width.text, out float texWidth))
+            ProgramManager.mgr.simulation.project.environment.width = texWidth;
+        if (float.TryParse(cpc.text, out float texCPC))
+            ProgramManager.mgr.simulation.project.environment.cpc = texCPC;
+        if (int.TryParse(fuzz.text, out int fuzzValue))
+            ProgramManager.mgr.simulation.project.simulationInfo.nFuzz = fuzzValue;
 
         MoveCamera();
         Zoom();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using DoubleRaschel;
 using UnityEngine;
 using Xunit;
@@ -48,10 +49,22 @@ public class DataManagerTests
         Bar back = Assert.Single(project.guidebar.backbarList);
         Assert.True(back.threadingList[1].transparent);
         Assert.Equal((2, 2, 4), (project.guidebar.complete_needle_front, project.guidebar.complete_needle_pile, project.guidebar.complete_needle_back));
+        // The children stand as front, pile, back, for both counts.
+        Assert.Equal((4, 4, 6), (project.guidebar.needle_front, project.guidebar.needle_pile, project.guidebar.needle_back));
         Course course = project.chainlinks.list_Chainlink[0].courseList[1];
         Assert.True(course.isShearing);
         Assert.True(project.chainlinks.list_Chainlink[0].courseList[0].isLoop);
-        Assert.Equal(18.5f, Load("RaschelJacquard").environment.cpc);
+        // The file's decimals have a dot, whatever the machine's culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(18.5f, Load("RaschelJacquard").environment.cpc);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

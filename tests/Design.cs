@@ -29,7 +29,7 @@ static class Design
     /// <summary>
     /// The scene on a new data folder, after its first frame; the statics as a new process has them.
     /// </summary>
-    public static Scene Start(string sample)
+    public static Scene Start(string sample, Func<string, string> edit = null)
     {
         UIManager.CantFindFile = true;
         Common.COUNT_REPEAT_X = 1;
@@ -37,7 +37,13 @@ static class Design
         Common.PILE_HEIGHT = 10;
         Common.IS_ONE_LOOP = false;
         Common.CORRECTION_FACTOR = 0.001f;
-        Scene scene = Scene.Build(Folder(sample), sample ?? "Design");
+        string folder = Folder(sample);
+        string design = Path.Combine(folder, "Resources", "0");
+        if (edit != null)
+        {
+            File.WriteAllText(design, edit(File.ReadAllText(design)));
+        }
+        Scene scene = Scene.Build(folder, sample ?? "Design");
         scene.Run(1);
         return scene;
     }

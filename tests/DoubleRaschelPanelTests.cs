@@ -30,12 +30,27 @@ public class DoubleRaschelPanelTests
         scene.SetValue("DRFabric", "true");
         Assert.Equal((16, 12), (scene.front.nWidth, scene.front.nHeight));
         Assert.Equal((16, 12), (scene.back.nWidth, scene.back.nHeight));
+        // Leaving the fabric for a view mode rebuilds one repeat.
+        scene.SetValue("DR3D", "true");
+        scene.Run(11);
+        Assert.Equal((8, 4), (scene.front.nWidth, scene.front.nHeight));
 
         scene.SetValue("DRFabric", "false");
         scene.SetValue("DRRepeatX", "two");
         string log = Design.Output(() => scene.SetValue("DRFabric", "true"));
         Assert.Contains("FormatException", log);
         Assert.Equal((8, 4), (scene.front.nWidth, scene.front.nHeight));
+
+        // From one loop the fabric is built whole.
+        int Heads() => scene.front.octopusList.Sum(o => o.ListOfHead.Count);
+        scene.SetValue("DRRepeatX", "2");
+        scene.SetValue("DRFabric", "false");
+        int whole = Heads();
+        scene.SetValue("DROneLoop", "true");
+        scene.Run(4);
+        Assert.True(Heads() < whole);
+        scene.SetValue("DRFabric", "true");
+        Assert.Equal(2 * 3 * whole, Heads());
     }
 
     [Fact]
@@ -134,16 +149,19 @@ public class DoubleRaschelPanelTests
     }
 
     [Fact]
-    public void TheFieldsReachTheProjectAndAnEmptyOneIsLoggedEachFrame()
+    public void TheFieldsReachTheProjectAndAnEmptyOneKeepsTheLastValue()
     {
         Scene scene = Design.Start("DoubleRaschel");
         float Depth() => scene.back.octopusList.SelectMany(o => o.ListOfLeg).Where(l => !l.isPile && !l.isTransParent)
             .Max(l => l.GetComponent<MeshFilter>().mesh.bounds.center.z);
         float depth = Depth();
 
+        // While a field is empty the zoom still follows the wheel.
         scene.SetValue("DRWidth", "");
-        string log = Design.Output(() => scene.Run(2));
-        Assert.Equal(2, log.Split("FormatException").Length - 1);
+        Host.Scroll(-1);
+        Assert.Equal("", Design.Output(() => scene.Run(1)));
+        Assert.Equal(60f, scene.simulation.project.environment.width);
+        Assert.Equal(112f, scene.camera.orthographicSize, 3);
 
         scene.SetValue("DRWidth", "50.5");
         scene.SetValue("DRPileHeight", "20");

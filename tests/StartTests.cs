@@ -107,6 +107,34 @@ public class StartTests
     }
 
     [Fact]
+    public void ASecondManagerDestroysItselfAndTheFirstStays()
+    {
+        Scene scene = Design.Start("Tricot");
+
+        ProgramManager second = new GameObject("Second").AddComponent<ProgramManager>();
+        scene.Run(1);
+
+        Assert.True(second == null);
+        Assert.Same(scene.programManager, ProgramManager.mgr);
+        Assert.True(ProgramManager.mgr);
+        Assert.Equal("Tricot", ProgramManager.fileName);
+    }
+
+    [Fact]
+    public void APileBarWhoseYarnIsMissingIsLaidAsEmptyNeedles()
+    {
+        Scene scene = Design.Start("DoubleRaschel", design => design.Replace("yarn=\"0\"", "yarn=\"9\""));
+
+        // The build went through, and the panel opened.
+        Assert.True(File.Exists(Path.Combine(Application.dataPath, "Resources", "simulation.png")));
+        foreach (OctopusSet face in new[] { scene.front, scene.back })
+        {
+            Assert.DoesNotContain(face.octopusList.SelectMany(o => o.ListOfHead), h => h.isPile);
+            Assert.Contains(face.octopusList.SelectMany(o => o.ListOfHead), h => !h.isPile);
+        }
+    }
+
+    [Fact]
     public void BuildsTheJacquardFabricWithItsPanel()
     {
         Scene scene = Design.Start("RaschelJacquard");

@@ -112,5 +112,12 @@ public class WindowTests
         Host.MoveMouse(-5, 0);
         scene.Run(1);
         Assert.Equal(centre.x + 1f, camera.position.x, 3);
+
+        // While a field is empty the zoom still follows the wheel.
+        scene.SetValue("JacquardWidth", "");
+        Host.Scroll(1);
+        Assert.Equal("", Design.Output(() => scene.Run(1)));
+        Assert.Equal(23.6f, scene.camera.orthographicSize, 3);
+        Assert.Equal(60f, scene.simulation.project.environment.width);
     }
 }

@@ -29,8 +29,7 @@ namespace DoubleRaschel{
         public bool isShearing;
 
         /// <summary>
-        /// These lists are appended to and never cleared, so calling Render twice leaves the first
-        /// call's points at indices 0 to 3 and the later ones unused.
+        /// Filled anew by each Render call: four control points a list.
         /// </summary>
         List<Vector3> rightHeadPos = new List<Vector3>(), leftHeadPos = new List<Vector3>();
         List<Vector3> rightLowPos = new List<Vector3>(), leftLowPos = new List<Vector3>();
@@ -41,6 +40,8 @@ namespace DoubleRaschel{
         /// </summary>
         public void Render(List<LINE3D> high,List<LINE3D> leftmid, List<LINE3D> rightmid, List<LINE3D> leftlow, List<LINE3D> rightlow, float head_stack) {
 
+            rightHeadPos.Clear(); leftHeadPos.Clear();
+            rightLowPos.Clear(); leftLowPos.Clear();
             // Each list holds four control points of one cubic Bezier; the inner two sit a third
             // of the way along so the curve bends into the corner of the line.
             leftHeadPos.Add(new Vector3(high[0].p1x, high[0].p1y, head_stack * 10));
@@ -191,8 +192,8 @@ namespace DoubleRaschel{
             Mesh mesh = new Mesh();
             mesh.Clear();
 
-            // Screen.dpi can be 0 on some platforms, which would make width infinite.
-            float width = 160f / Screen.dpi;
+            // Screen.dpi is 0 where the platform can't tell it; the desktop's 96 stands in then.
+            float width = 160f / (Screen.dpi > 0 ? Screen.dpi : 96f);
             float width2 = D * Common.CORRECTION_FACTOR;
 
             List<Vector3> vertices = new List<Vector3>();

@@ -50,7 +50,8 @@ namespace DoubleRaschel {
             Mesh mesh = new Mesh();
             mesh.Clear();
 
-            float width = 160f / Screen.dpi;
+            // Screen.dpi is 0 where the platform can't tell it; the desktop's 96 stands in then.
+            float width = 160f / (Screen.dpi > 0 ? Screen.dpi : 96f);
             float width2 = lines[0].D * Common.CORRECTION_FACTOR;
 
             List<Vector3> vertices = new List<Vector3>();
