@@ -13,11 +13,11 @@ public class DRMath : MonoBehaviour
         float i = 1 - t;
         float expii = i * i;
         float expiii = expii * i;
-        float pxppp = expiii * i;
+        float expiiii = expiii * i;
 
         // Quartic Bernstein form with weights 1,4,6,4,1; at t = 0.5 the point is (p0 + 4p1 + 6p2 +
         // 4p3 + p4) / 16.
-        return pxppp * p0 + 4 * expiii * t * p1 + 6 * expii * exptt * p2 + 4 * i * expttt * p3 + exptttt * p4;
+        return expiiii * p0 + 4 * expiii * t * p1 + 6 * expii * exptt * p2 + 4 * i * expttt * p3 + exptttt * p4;
     }
 
     public static Vector3 CalculateCubicBezierPoint(float t, Vector3 p0, Vector3 p1,

@@ -25,9 +25,9 @@ public class DataManager : MonoBehaviour
         }
         catch
         {
-            // Despite its name, CantFindFile being false marks the load as failed; UIManager then
-            // shows the popup instead of the simulation.
-            UIManager.CantFindFile = false;
+            // FileLoaded false marks the load as failed; UIManager then shows the popup instead of
+            // the simulation.
+            UIManager.FileLoaded = false;
             return;
         }
 

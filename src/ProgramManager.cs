@@ -41,9 +41,8 @@ public class ProgramManager : MonoBehaviour
     {
         simulation.InitializeData(fileName);
 
-        // The UI is initialised only when loading succeeded; a true value here means the file was
-        // found.
-        if (UIManager.CantFindFile)
+        // The UI is initialised only when loading succeeded.
+        if (UIManager.FileLoaded)
         {
             uiMgr.Initialize(simulation.project.environment.type, simulation.octopusSetParent.transform.position );
         }

@@ -31,8 +31,8 @@ public class Simulation : MonoBehaviour
 	{
 		LoadData (fileName);
 
-		// The simulation starts only when UIManager.CantFindFile is true after loading.
-		if (UIManager.CantFindFile)
+		// The simulation starts only when UIManager.FileLoaded is true after loading.
+		if (UIManager.FileLoaded)
 		{
 			StartSimulation ();
 		}
@@ -618,7 +618,7 @@ public class Simulation : MonoBehaviour
 		}
 		else 
 		{
-			bool bPlaceHolder = true;
+			bool bRaised = true;
 			// Raised only if every course strictly between this one and the next lapped course has
 			// isRaise set. If nextLong is 1 the loop is empty and the cell counts as raised.
 			for (int i = course_index + 1; i < course_index + nextLong; i++) 
@@ -626,11 +626,11 @@ public class Simulation : MonoBehaviour
 				//OnTheFly 상태가 아니면 넘어간다. on the fly = raise 상태, off the fly = normal 상태
 				if (!curChainlink.GetCourseClamp (i).isRaise) 
 				{
-					bPlaceHolder = false;
+					bRaised = false;
 					break;
 				}
 			}
-			if (bPlaceHolder) 
+			if (bRaised) 
 			{
 				//Raise state
 				octopus.bRaised = true;
@@ -1499,22 +1499,22 @@ public class Simulation : MonoBehaviour
 					octopus.posY = octopus.posY + (multiMidPos - curOctopus.FindRealPosY (octopus, y));
 				}
 					
-				int rNull = 0; 
-				int lNull = 0; 
+				int rUsed = 0; 
+				int lUsed = 0; 
 				int used = 0;
 
-				if (rightOctopus != null && rightOctopus.used) rNull++;
-				if (leftOctopus != null && leftOctopus.used) lNull++;
+				if (rightOctopus != null && rightOctopus.used) rUsed++;
+				if (leftOctopus != null && leftOctopus.used) lUsed++;
 				if (octopus.used) used++;
 
 				// With used neighbours on both sides the cell goes to the computed midpoint. With
 				// a neighbour on one side only, the midpoint is clamped so the cell never crosses
 				// past the side that has no neighbour.
-				if (used == 1 && rNull == 1 && lNull == 1) 
+				if (used == 1 && rUsed == 1 && lUsed == 1) 
 				{
 					octopus.posX = octopus.posX + (midPos - curOctopus.FindRealPosX (octopus, x));
 				}
-				else if (used == 1 && rNull == 1) 
+				else if (used == 1 && rUsed == 1) 
 				{
 					if (leftPosX > midPos) 
 					{
@@ -1525,7 +1525,7 @@ public class Simulation : MonoBehaviour
 						octopus.posX = octopus.posX + (midPos - curOctopus.FindRealPosX (octopus, x));
 					}
 				}
-				else if (used == 1 && lNull == 1) 
+				else if (used == 1 && lUsed == 1) 
 				{
 					if (rightPosX < midPos) 
 					{

@@ -32,7 +32,7 @@ public class UIManager : MonoBehaviour
     /// <summary>
     /// True means the file loaded; DataManager sets it to false when reading or parsing fails.
     /// </summary>
-    public static bool CantFindFile = true;
+    public static bool FileLoaded = true;
 
     [System.Runtime.InteropServices.DllImport("user32.dll")]
     public static extern bool SetWindowText(System.IntPtr hwnd, System.String lpString);
@@ -92,7 +92,7 @@ public class UIManager : MonoBehaviour
 
     public void Updated()
     {
-        if (!CantFindFile)
+        if (!FileLoaded)
         {
             popupObject.SetActive(true);
         }
@@ -203,7 +203,7 @@ public class UIManager : MonoBehaviour
     {
         ProgramManager.mgr.simulation.Clear();
 
-        if (CantFindFile)
+        if (FileLoaded)
             DebugMessage("Loading... Please wait");
 
         // The short wait lets the cleared scene and the loading message render before the

@@ -8,7 +8,7 @@ public class DataManagerTests
     static Project Load(string sample)
     {
         Host.dataPath = Design.Folder(sample);
-        UIManager.CantFindFile = true;
+        UIManager.FileLoaded = true;
         Project project = null;
         DataManager.LoadData(ref project, "0");
         return project;
@@ -35,7 +35,7 @@ public class DataManagerTests
         Course lapped = project.chainlinks.list_Chainlink[0].courseList[1];
         Assert.Equal((1, 2, 1), (lapped.x1, lapped.x2, lapped.y));
         Assert.True(project.chainlinks.list_Chainlink[1].courseList[1].isRaise);
-        Assert.True(UIManager.CantFindFile);
+        Assert.True(UIManager.FileLoaded);
     }
 
     [Fact]
@@ -73,6 +73,6 @@ public class DataManagerTests
         Project project = Load(null);
 
         Assert.Null(project);
-        Assert.False(UIManager.CantFindFile);
+        Assert.False(UIManager.FileLoaded);
     }
 }

@@ -31,7 +31,7 @@ static class Design
     /// </summary>
     public static Scene Start(string sample, Func<string, string> edit = null)
     {
-        UIManager.CantFindFile = true;
+        UIManager.FileLoaded = true;
         Common.COUNT_REPEAT_X = 1;
         Common.COUNT_REPEAT_Y = 1;
         Common.PILE_HEIGHT = 10;

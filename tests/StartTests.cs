@@ -43,7 +43,7 @@ public class StartTests
     public void WithNoReadableDesignThePopupShows(bool unreadable)
     {
         Scene scene = Scene.Build(Design.Folder(null), "Design");
-        UIManager.CantFindFile = true;
+        UIManager.FileLoaded = true;
         if (unreadable)
         {
             File.WriteAllText(Path.Combine(Application.dataPath, "Resources", "0"), "<design><environment>");
