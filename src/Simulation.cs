@@ -470,7 +470,7 @@ public class Simulation : MonoBehaviour
 			// A sheared course creates 25 head objects per cell, each numbered by
 			// shearing_Head_Number; otherwise a single head is made. The head count rises by 25 to
 			// match.
-			for (int softHeadCnt = 0; softHeadCnt < 25; softHeadCnt++) 
+			for (int softHeadCnt = 0; softHeadCnt < Common.COUNT_SHEARING; softHeadCnt++) 
 			{
 				HEAD headLeg = GameObject.Instantiate<HEAD> (this.headPrefab);
 				headLeg.Layer = layer;
@@ -923,7 +923,7 @@ public class Simulation : MonoBehaviour
 
 				if (curcState.isShearing) 
 				{
-					for (int softHeadCnt = 0; softHeadCnt < 25; softHeadCnt++) 
+					for (int softHeadCnt = 0; softHeadCnt < Common.COUNT_SHEARING; softHeadCnt++) 
 					{
 						HEAD headLeg = GameObject.Instantiate<HEAD> (this.headPrefab);
 						headLeg.isFront = isFront;
@@ -1096,7 +1096,7 @@ public class Simulation : MonoBehaviour
 
 				if (curcState.isShearing) 
 				{
-					for (int softHeadCnt = 0; softHeadCnt < 25; softHeadCnt++) 
+					for (int softHeadCnt = 0; softHeadCnt < Common.COUNT_SHEARING; softHeadCnt++) 
 					{
 						HEAD headLeg = GameObject.Instantiate<HEAD> (this.headPrefab);
 						headLeg.isFront = isFront;
@@ -1274,7 +1274,7 @@ public class Simulation : MonoBehaviour
 
 		if (curcState.isShearing) 
 		{
-			for (int softHeadCnt = 0; softHeadCnt < 25; softHeadCnt++) 
+			for (int softHeadCnt = 0; softHeadCnt < Common.COUNT_SHEARING; softHeadCnt++) 
 			{
 				HEAD headLeg = GameObject.Instantiate<HEAD> (this.headPrefab);
 				headLeg.isFront = isFront;

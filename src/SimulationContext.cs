@@ -83,7 +83,7 @@ public class SimulationContext
         // Physical yarn spacing scaled by zoom; for example WPI 28 at zoom 36 gives 104.14 / 28 *
         // 36, about 133.9.
         realDistX = (104.14f / WPI) * (nZoom + (nSubZoom / 10.0f));
-        realDistY = (41f / cpc) * (nZoom + (nSubZoom / 10.0f));
+        realDistY = (Common.DOT_PER_CM / cpc) * (nZoom + (nSubZoom / 10.0f));
 
         // Bars must be ordered before GetDrawEntries is read below.
         project.guidebar.OrderingBar();

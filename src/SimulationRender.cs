@@ -332,7 +332,7 @@ public class SimulationRender
         List<LINE3D> tempList = new List<LINE3D>();
 
         // Yarn diameter is scaled by zoom, so it grows with the same zoom as positions.
-        float D = DRMath.DenierToDiameter(head.yarn.thickness, head.yarn.filaments) * 41f * m_nZoom;
+        float D = DRMath.DenierToDiameter(head.yarn.thickness, head.yarn.filaments) * Common.DOT_PER_CM * m_nZoom;
         // Higher bar layers get a larger loop. Example: layer 0 is 0.8, layer 1 is 1.0, layer 2 is
         // 1.2.
         float L = 0.8f + 0.2f * Layer;
@@ -474,7 +474,7 @@ public class SimulationRender
     void MappingLeg(Octopus Octo, LEG leg, float ox, float oy, float sx, float sy, float layer, LEG_STATE ls)
     {
         List<LINE3D> listOfLines = new List<LINE3D>();
-        float D = DRMath.DenierToDiameter(leg.yarn.thickness, leg.yarn.filaments) * 41f * m_nZoom;
+        float D = DRMath.DenierToDiameter(leg.yarn.thickness, leg.yarn.filaments) * Common.DOT_PER_CM * m_nZoom;
 
         {
             LINE3D line1 = new LINE3D();
@@ -543,7 +543,7 @@ public class SimulationRender
     void MappingSLeg(Octopus Octo, SLEG Sleg, float ox, float oy, float sx, float sy, float layer, LEG_STATE ls)
     {
         List<LINE3D> listOfLines = new List<LINE3D>();
-        float D = DRMath.DenierToDiameter(Sleg.yarn.thickness, Sleg.yarn.filaments) * 41f * m_nZoom;
+        float D = DRMath.DenierToDiameter(Sleg.yarn.thickness, Sleg.yarn.filaments) * Common.DOT_PER_CM * m_nZoom;
 
         {
             LINE3D line1 = new LINE3D();

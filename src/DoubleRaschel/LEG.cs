@@ -36,7 +36,7 @@ namespace DoubleRaschel {
 
             meshFilter.mesh = CreateMesh(lines, 5, layer);
             // Alpha is 1.1 - transparency, so transparency 0 gives 1.1 and 0.5 gives 0.6.
-            meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f,1- yarn.transparency + 0.1f);
+            meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f,1- yarn.transparency + Common.TRANSPARENT_CORRECTION_FACTOR);
             if (isTransParent) {
                 meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f, 0.0f);
             }
