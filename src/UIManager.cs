@@ -154,14 +154,12 @@ public class UIManager : MonoBehaviour
         Destroy(screenCap);
 
         //디렉토리 체크, 해당 디렉토리에 폴더가 없으면 만들어 줌
-        string test = path;
-
-        DirectoryInfo di = new DirectoryInfo(test);
+        DirectoryInfo di = new DirectoryInfo(path);
         if (di.Exists != true)
             di.Create();
 
         // path and fileName are joined without a separator, so one of them must supply the slash.
-        File.WriteAllBytes(test + fileName, byte_);//png파일 생성
+        File.WriteAllBytes(path + fileName, byte_);//png파일 생성
 
         uiObjectParent.SetActive(true);
 

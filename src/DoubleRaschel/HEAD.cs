@@ -73,18 +73,18 @@ namespace DoubleRaschel{
                     LeftHighHead_meshFilter.mesh = Render_Normal(leftlow[0].D, head_stack);
                     // Alpha is 0 in every branch, so how visible this is depends on the material's
                     // shader.
-                    LeftHighHead_meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f, 0.0f);
+                    LeftHighHead_meshRenderer.material.color = new Color(yarn.r / 255.0f, yarn.g / 255.0f, yarn.b / 255.0f, 0.0f);
                 }
                 else if (!isShearing && isLoop) {
                     LeftHighHead_meshFilter.mesh = Render_LoopNap(leftlow[0].D, head_stack);
-                    LeftHighHead_meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f, 0.0f);
+                    LeftHighHead_meshRenderer.material.color = new Color(yarn.r / 255.0f, yarn.g / 255.0f, yarn.b / 255.0f, 0.0f);
                 }
                 else if (isShearing && !isLoop) {
                     LeftHighHead_meshFilter.mesh = Render_Shearing(leftlow[0].D, head_stack);
-                    LeftHighHead_meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f, 0.0f);
+                    LeftHighHead_meshRenderer.material.color = new Color(yarn.r / 255.0f, yarn.g / 255.0f, yarn.b / 255.0f, 0.0f);
                     // Only sheared pile fills the right mesh, with the same shape as the left one.
                     RightHighHead_meshFilter.mesh = Render_Shearing(leftlow[0].D, head_stack);
-                    RightHighHead_meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f, 0.0f);
+                    RightHighHead_meshRenderer.material.color = new Color(yarn.r / 255.0f, yarn.g / 255.0f, yarn.b / 255.0f, 0.0f);
                 }
             }
 
@@ -214,8 +214,8 @@ namespace DoubleRaschel{
                 t2 -= _point;
 
                 // Control points are scaled by 0.01 into scene units.
-                Vector3 pos1 = DRMath.CalculateCubicBezierPoint((float)t1, lerpPosition[0+4*_point] * 0.01f, lerpPosition[1 + 4 * _point] * 0.01f, lerpPosition[2 + 4 * _point] * 0.01f, lerpPosition[3 + 4 * _point] * 0.01f);
-                Vector3 pos2 = DRMath.CalculateCubicBezierPoint((float)t2, lerpPosition[0 + 4 * _point] * 0.01f, lerpPosition[1 + 4 * _point] * 0.01f, lerpPosition[2 + 4 * _point] * 0.01f, lerpPosition[3 + 4 * _point] * 0.01f);
+                Vector3 pos1 = DRMath.CalculateCubicBezierPoint(t1, lerpPosition[0+4*_point] * 0.01f, lerpPosition[1 + 4 * _point] * 0.01f, lerpPosition[2 + 4 * _point] * 0.01f, lerpPosition[3 + 4 * _point] * 0.01f);
+                Vector3 pos2 = DRMath.CalculateCubicBezierPoint(t2, lerpPosition[0 + 4 * _point] * 0.01f, lerpPosition[1 + 4 * _point] * 0.01f, lerpPosition[2 + 4 * _point] * 0.01f, lerpPosition[3 + 4 * _point] * 0.01f);
 
                 Vector3 dir = (pos2 - pos1);
                 dir.Normalize();

@@ -36,9 +36,9 @@ namespace DoubleRaschel {
 
             meshFilter.mesh = CreateMesh(lines, 5, layer);
             // Alpha is 1.1 - transparency, so transparency 0 gives 1.1 and 0.5 gives 0.6.
-            meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f,1- yarn.transparency + Common.TRANSPARENT_CORRECTION_FACTOR);
+            meshRenderer.material.color = new Color(yarn.r / 255.0f, yarn.g / 255.0f, yarn.b / 255.0f,1- yarn.transparency + Common.TRANSPARENT_CORRECTION_FACTOR);
             if (isTransParent) {
-                meshRenderer.material.color = new Color((float)yarn.r / 255.0f, (float)yarn.g / 255.0f, (float)yarn.b / 255.0f, 0.0f);
+                meshRenderer.material.color = new Color(yarn.r / 255.0f, yarn.g / 255.0f, yarn.b / 255.0f, 0.0f);
             }
         }
 
@@ -103,23 +103,21 @@ namespace DoubleRaschel {
                 {
                     // 털 실이 거꾸로 뽑히지 않도록 위쪽 방향을 -y로 지정
                     upNormal = new Vector3(0, -1, 0);
-                    int temp = 0;
                     if (barFace == BarFace.FaceFront)
                     {
                         // Front-face pile starts at depth 0 and ends at layer * 10; back face does
                         // the reverse, so the pile crosses between faces.
                         pos1 = new Vector3(lines[0].p1x, lines[0].p1y, layer * 0);
-                        pos2 = new Vector3(lines[1].p1x, lines[1].p1y - temp, layer * 0);
-                        // The third point is pulled 10 lower to give the pile its dip; temp is 0
-                        // so it is the only offset.
-                        pos3 = new Vector3(lines[2].p1x, lines[2].p1y - temp - 10, layer * 10);
+                        pos2 = new Vector3(lines[1].p1x, lines[1].p1y, layer * 0);
+                        // The third point is pulled 10 lower to give the pile its dip.
+                        pos3 = new Vector3(lines[2].p1x, lines[2].p1y - 10, layer * 10);
                         pos4 = new Vector3(lines[2].p2x, lines[2].p2y, layer * 10);
                     }
                     else if (barFace == BarFace.FaceBack)
                     {
                         pos1 = new Vector3(lines[0].p1x, lines[0].p1y, layer * 10);
-                        pos2 = new Vector3(lines[1].p1x, lines[1].p1y - temp, layer * 10);
-                        pos3 = new Vector3(lines[2].p1x, lines[2].p1y - temp - 10, layer * 0);
+                        pos2 = new Vector3(lines[1].p1x, lines[1].p1y, layer * 10);
+                        pos3 = new Vector3(lines[2].p1x, lines[2].p1y - 10, layer * 0);
                         pos4 = new Vector3(lines[2].p2x, lines[2].p2y, layer * 0);
                     }
                 }
@@ -139,8 +137,8 @@ namespace DoubleRaschel {
                 float t1 = i * 1.0f / numPoints ;
                 float t2 = (i + 1.0f) / numPoints;
 
-                Vector3 pos5 = DRMath.CalculateCubicBezierPoint((float)t1, pos1 * 0.01f, pos2 * 0.01f, pos3 * 0.01f, pos4 * 0.01f);
-                Vector3 pos6 = DRMath.CalculateCubicBezierPoint((float)t2, pos1 * 0.01f, pos2 * 0.01f, pos3 * 0.01f, pos4 * 0.01f);
+                Vector3 pos5 = DRMath.CalculateCubicBezierPoint(t1, pos1 * 0.01f, pos2 * 0.01f, pos3 * 0.01f, pos4 * 0.01f);
+                Vector3 pos6 = DRMath.CalculateCubicBezierPoint(t2, pos1 * 0.01f, pos2 * 0.01f, pos3 * 0.01f, pos4 * 0.01f);
 
                 Vector3 dir = (pos6 - pos5);
                 dir.Normalize();
