@@ -1006,7 +1006,7 @@ public class Simulation : MonoBehaviour
 				}
 
 				// With side treatment active, pile layers get one leg per yarn filament.
-				if (TREATMENT.sideState != SIDESTATE.none && layer < pileBarCount) 
+				if (TREATMENT.sideState != TREATMENT.TREATEMENT_SIDE.none && layer < pileBarCount) 
 				{
 					for (int fil = 0; fil < yarn.filaments; fil++) 
 					{
@@ -1177,7 +1177,7 @@ public class Simulation : MonoBehaviour
 					curOctopus.m_nHeadCount++;
 				}
 
-				if (TREATMENT.sideState != SIDESTATE.none && layer < pileBarCount) 
+				if (TREATMENT.sideState != TREATMENT.TREATEMENT_SIDE.none && layer < pileBarCount) 
 				{
 					for (int fil = 0; fil < yarn.filaments; fil++) 
 					{
@@ -1355,7 +1355,7 @@ public class Simulation : MonoBehaviour
 			curOctopus.m_nHeadCount++;
 		}
 
-		if (TREATMENT.sideState != SIDESTATE.none && layer < pileBarCount) 
+		if (TREATMENT.sideState != TREATMENT.TREATEMENT_SIDE.none && layer < pileBarCount) 
 		{
 			for (int fil = 0; fil < yarn.filaments; fil++) 
 			{

@@ -1,6 +1,3 @@
-// Simulation compares sideState with SIDESTATE.none: the same enum under a second name.
-global using SIDESTATE = DoubleRaschel.TREATMENT.TREATEMENT_SIDE;
-
 namespace DoubleRaschel
 {
     /// <summary>
